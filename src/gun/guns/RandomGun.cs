@@ -1,0 +1,25 @@
+using System;
+using System.Drawing;
+using RalvaTo.tracker;
+using RalvaTo.utils;
+
+namespace RalvaTo.gun.guns
+{
+    internal class RandomGun : VirtualGun
+    {
+        public RandomGun(RobotTracker tracker, PointF gunLocation, double bulletSpeed, double distanceToEnnemy) : base(tracker, gunLocation, bulletSpeed, distanceToEnnemy) { }
+
+        public override double CalculateAimingAngle(long now)
+        {
+            // value in the range [-1; 1]
+            Random rand = new Random();
+            // NextDouble lies in [0, 1), so val lies in [-1, 1).
+            double val = (rand.NextDouble() - 0.5) * 2;
+
+            // Maximum escape angle
+            double angle = Math.Asin(8 / m_bulletSpeed);
+            Vector vecToTarget = new Vector(m_gunLocation, m_tracker.LastPosition.Location);
+            return vecToTarget.Angle() + val * angle;
+        }
+    }
+}
