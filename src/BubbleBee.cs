@@ -22,6 +22,7 @@ namespace RalvaTo
         RobotTrackerManager m_tracker;
         GunManager m_gunManager;
         MoveManager m_moveManager;
+        Brain m_brain;
 
         // Use this if you want to write debug information
         public static TextWriter OutStream;
@@ -38,6 +39,7 @@ namespace RalvaTo
             m_tracker = new RobotTrackerManager();
             m_gunManager = new GunManager(this, m_tracker);
             m_moveManager = new MoveManager(this, m_tracker);
+            m_brain = new Brain(this, m_tracker);
 
             long lRadarScanTime = 0;
             bool bRadarTurningRight = true;
@@ -48,6 +50,7 @@ namespace RalvaTo
 
                 m_moveManager.Execute(Time);
                 m_gunManager.Execute(Time);
+                m_brain.UpdateBrain();
 
                 // Once more than 16 ticks have passed since the last reset, a full sweep is
                 // requested. The timer resets only after more than 24 ticks, so a sweep lasts from
@@ -119,6 +122,17 @@ namespace RalvaTo
             forceOnRobot *= 50f;
 
             graphics.DrawLine(forcePen, pointGun, new PointF(pointGun.X + forceOnRobot.X, pointGun.Y + forceOnRobot.Y));
+
+            // Each wave as a circle around the point it started from, each predicted cell as a square.
+            foreach (Wave wave in m_gunManager.Waves)
+            {
+                float radius = (float)wave.Distance;
+                graphics.DrawEllipse(pen2, wave.GunPosition.X - radius, wave.GunPosition.Y - radius, 2 * radius, 2 * radius);
+            }
+            foreach (PointF location in m_brain.PredictedLocations)
+            {
+                graphics.DrawRectangle(pen3, location.X, location.Y, Brain.CellSize, Brain.CellSize);
+            }
         }
     }
 }

@@ -37,6 +37,7 @@ namespace RalvaTo.Tests
         internal RobotTrackerManager Tracker { get { return Part<RobotTrackerManager>(Robot, "m_tracker"); } }
         internal GunManager Gun { get { return Part<GunManager>(Robot, "m_gunManager"); } }
         internal MoveManager Move { get { return Part<MoveManager>(Robot, "m_moveManager"); } }
+        internal Brain Brain { get { return Part<Brain>(Robot, "m_brain"); } }
 
         internal static T Part<T>(object owner, string field)
         {
@@ -48,8 +49,12 @@ namespace RalvaTo.Tests
     class RecordingGraphics : IGraphics
     {
         public readonly List<Tuple<Color, PointF, PointF>> Lines = new List<Tuple<Color, PointF, PointF>>();
+        public readonly List<Tuple<Color, RectangleF>> Ellipses = new List<Tuple<Color, RectangleF>>();
+        public readonly List<Tuple<Color, RectangleF>> Rectangles = new List<Tuple<Color, RectangleF>>();
 
         public void DrawLine(Pen pen, PointF point1, PointF point2) { Lines.Add(Tuple.Create(pen.Color, point1, point2)); }
+        public void DrawEllipse(Pen pen, float x, float y, float width, float height) { Ellipses.Add(Tuple.Create(pen.Color, new RectangleF(x, y, width, height))); }
+        public void DrawRectangle(Pen pen, float x, float y, float width, float height) { Rectangles.Add(Tuple.Create(pen.Color, new RectangleF(x, y, width, height))); }
     }
 
     public class JobTests : IClassFixture<SharedBattle>
@@ -144,6 +149,41 @@ namespace RalvaTo.Tests
             Vector forceLine = new Vector(force.Item2, force.Item3);
             Assert.Equal(50, forceLine.Length(), 0.01);
             Assert.True(AngleBetween(m_battle.Move.forceOnRobot.Angle(), forceLine.Angle()) < 0.001);
+        }
+
+        [Fact]
+        public void Paint_DrawsEachWaveAsACircleOfItsRadius()
+        {
+            RecordingGraphics graphics = new RecordingGraphics();
+            m_battle.Robot.OnPaint(graphics);
+
+            List<Wave> waves = m_battle.Gun.Waves;
+            Assert.NotEmpty(waves);
+            Assert.Equal(waves.Count, graphics.Ellipses.Count);
+            for (int i = 0; i < waves.Count; i++)
+            {
+                float radius = (float)waves[i].Distance;
+                Assert.Equal(Color.Blue.ToArgb(), graphics.Ellipses[i].Item1.ToArgb());
+                Assert.Equal(new RectangleF(waves[i].GunPosition.X - radius, waves[i].GunPosition.Y - radius, 2 * radius, 2 * radius), graphics.Ellipses[i].Item2);
+            }
+        }
+
+        [Fact]
+        public void Brain_IsTrainedByTheLoopAndItsPredictionsAreDrawn()
+        {
+            Brain brain = m_battle.Brain;
+            // The last pass trained on the tracker's grid: the Walker's cell alone is set.
+            float[] inputMap = SharedBattle.Part<float[]>(brain, "m_inputMap");
+            PointF walker = m_battle.Tracker.TrackingInfo["Walker"].LastPosition.Location;
+            int walkerCell = (int)walker.X / Brain.CellSize + (int)walker.Y / Brain.CellSize * (800 / Brain.CellSize);
+            Assert.Equal(Enumerable.Range(0, inputMap.Length).Select(i => i == walkerCell ? 1f : 0f), inputMap);
+
+            // Whatever the network predicts is drawn, one yellow cell for each prediction.
+            brain.PredictedLocations.Add(new PointF(120, 80));
+            RecordingGraphics graphics = new RecordingGraphics();
+            m_battle.Robot.OnPaint(graphics);
+            Assert.Equal(brain.PredictedLocations.Select(p => new RectangleF(p.X, p.Y, Brain.CellSize, Brain.CellSize)), graphics.Rectangles.Select(r => r.Item2));
+            Assert.All(graphics.Rectangles, r => Assert.Equal(Color.Yellow.ToArgb(), r.Item1.ToArgb()));
         }
     }
 }

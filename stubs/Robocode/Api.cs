@@ -7,6 +7,8 @@ namespace Robocode
     public interface IGraphics
     {
         void DrawLine(Pen pen, PointF point1, PointF point2);
+        void DrawEllipse(Pen pen, float x, float y, float width, float height);
+        void DrawRectangle(Pen pen, float x, float y, float width, float height);
     }
 
     public static class Rules

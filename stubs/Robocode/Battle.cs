@@ -42,6 +42,8 @@ namespace Robocode
             public FieldGraphics(Graphics graphics) { m_graphics = graphics; }
 
             public void DrawLine(Pen pen, PointF point1, PointF point2) { m_graphics.DrawLine(pen, point1, point2); }
+            public void DrawEllipse(Pen pen, float x, float y, float width, float height) { m_graphics.DrawEllipse(pen, x, y, width, height); }
+            public void DrawRectangle(Pen pen, float x, float y, float width, float height) { m_graphics.DrawRectangle(pen, x, y, width, height); }
         }
 
         readonly AdvancedRobot m_robot;
