@@ -133,6 +133,11 @@ namespace RalvaTo
             {
                 graphics.DrawRectangle(pen3, location.X, location.Y, Brain.CellSize, Brain.CellSize);
             }
+
+            pen.Dispose();
+            pen2.Dispose();
+            pen3.Dispose();
+            forcePen.Dispose();
         }
     }
 }

@@ -77,13 +77,16 @@ namespace RalvaTo.Tests
             Assert.True(tracker.TrackingInfo.ContainsKey("Rival"));
         }
 
-        [Fact]
-        public void Brain_TrainsEveryTenTurnsAndPredictsAStillRivalsCell()
+        [Theory]
+        [InlineData(80, 60, 40)]
+        // A field of 100 leaves a 20 px strip past the last whole cell; the rival stands in it.
+        [InlineData(100, 90, 80)]
+        public void Brain_TrainsEveryTenTurnsAndPredictsAStillRivalsCell(double fieldSize, double rivalXY, float cellCorner)
         {
-            BubbleBee robot = Robot(80, 80, 10, 10);
+            BubbleBee robot = Robot(fieldSize, fieldSize, 10, 10);
             RobotTrackerManager tracker = new RobotTrackerManager();
-            // The rival stands at (60, 60), in the cell whose corner is (40, 40).
-            tracker.AddTrackingInfo(robot, Scan(0, Math.PI / 4, 50 * Math.Sqrt(2)));
+            // The rival stands at (rivalXY, rivalXY), in the cell whose corner is (cellCorner, cellCorner).
+            tracker.AddTrackingInfo(robot, Scan(0, Math.PI / 4, (rivalXY - 10) * Math.Sqrt(2)));
             Brain brain = new Brain(robot, tracker);
 
             // The first training has no previous frame to learn from; the ones within ten turns are skipped.
@@ -99,7 +102,7 @@ namespace RalvaTo.Tests
                 robot.Time = time;
                 brain.UpdateBrain();
             }
-            Assert.Equal(new[] { new PointF(40, 40) }, brain.PredictedLocations);
+            Assert.Equal(new[] { new PointF(cellCorner, cellCorner) }, brain.PredictedLocations);
         }
 
         // gun
@@ -135,6 +138,13 @@ namespace RalvaTo.Tests
             // Moved to straight ahead, where the Predictive gun aims while it has one sample.
             rival.AddTracking(new PointF(0, 100), Scan(10, 0, 100));
             Assert.Equal(GunId.Predictive, second.Update(6));
+
+            // Straight behind, the rival crosses from just west to just east: its bearing wraps from
+            // -pi to pi, and the Direct gun, or the Random one beside it, stays nearer than the Predictive one.
+            RobotTracker behind = new RobotTracker("Rival", new RobotInfo(0, new PointF(-1, -100), 100, 0, 0));
+            Wave third = new Wave(Origin, behind, 1, 0);
+            behind.AddTracking(new PointF(1, -100), Scan(10, 0, 100));
+            Assert.Contains(third.Update(6), new[] { GunId.Direct, GunId.Random });
         }
 
         [Fact]
@@ -145,10 +155,14 @@ namespace RalvaTo.Tests
             Assert.Equal(0, new PredictiveGun(rival, Origin, 10, 200).CalculateAimingAngle(0));
 
             rival.AddTracking(new PointF(0, 200), new ScannedRobotEvent { Time = 10, HeadingRadians = Math.PI / 2, Velocity = 2 });
-            // Predictive: the speed grows from 0 by 0.2 a turn, 38 px in all. Linear: 2 px a turn, 40 px.
-            Assert.Equal(Math.Atan2(38, 200), new PredictiveGun(rival, Origin, 10, 200).CalculateAimingAngle(10), 1e-5);
+            // Predictive: the speed grows from 2 by 0.2 a turn, 78 px in all. Linear: 2 px a turn, 40 px.
+            Assert.Equal(Math.Atan2(78, 200), new PredictiveGun(rival, Origin, 10, 200).CalculateAimingAngle(10), 1e-5);
             Assert.Equal(Math.Atan2(40, 200), new LinearGun(rival, Origin, 10, 200).CalculateAimingAngle(10), 1e-5);
             Assert.InRange(new RandomGun(rival, Origin, 10, 200).CalculateAimingAngle(10), -Math.Asin(0.8), Math.Asin(0.8));
+
+            // Still at 2 px a turn: no acceleration, and the Predictive gun leads by 40 px like the Linear one.
+            rival.AddTracking(new PointF(0, 200), new ScannedRobotEvent { Time = 20, HeadingRadians = Math.PI / 2, Velocity = 2 });
+            Assert.Equal(Math.Atan2(40, 200), new PredictiveGun(rival, Origin, 10, 200).CalculateAimingAngle(20), 1e-5);
         }
 
         [Fact]
@@ -184,6 +198,15 @@ namespace RalvaTo.Tests
             gun.Execute(9);
             Assert.Equal(1, robot.FirePower, 1e-9);
             Assert.Equal(4, gun.Waves.Count);
+
+            // The target just east of north, the gun just west of it: 0.02 apart across zero. The
+            // first power, 0.7, is the one checked.
+            robot = Robot(800, 600, 100, 100);
+            robot.GunHeadingRadians = 0.01;
+            gun = new GunManager(robot, tracker);
+            robot.GunHeadingRadians = 2 * Math.PI - 0.01;
+            gun.Execute(8);
+            Assert.Equal(0.7, robot.FirePower, 1e-9);
         }
 
         // move

@@ -67,10 +67,10 @@ namespace RalvaTo.gun
 
             // Fire ?
             double maxAngleDistance = Math.Asin(8 / Utils.GetBulletSpeed(m_bulletPower));
-            // Fires only when the gun is within asin(8 / bullet speed) of the stored target angle
-            // and at least 8 ticks have passed since the last shot. The power checked here is the
-            // one chosen on the previous tick.
-            if (Math.Abs(m_robot.GunHeadingRadians - m_gunTargetAngle) < maxAngleDistance &&
+            // Fires only when the gun is within asin(8 / bullet speed) of the stored target angle,
+            // either way round, and at least 8 ticks have passed since the last shot. The power
+            // checked here is the one chosen on the previous tick.
+            if (Math.Abs(Robocode.Util.Utils.NormalRelativeAngle(m_robot.GunHeadingRadians - m_gunTargetAngle)) < maxAngleDistance &&
                 time - m_lastShoot >= 8)
             {
                 BubbleBee.OutStream.WriteLine("Gun is in position, shooting " + m_bulletPower);

@@ -101,7 +101,7 @@ namespace RalvaTo.gun
                 double minAim = double.MaxValue;
                 foreach (var bullet in m_bullets)
                 {
-                    double dist = System.Math.Abs(realAim - bullet.Angle);
+                    double dist = System.Math.Abs(Robocode.Util.Utils.NormalRelativeAngle(realAim - bullet.Angle));
                     // Strict comparison keeps the earlier gun in the list when two distances tie.
                     if (dist < minAim)
                     {

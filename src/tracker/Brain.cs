@@ -47,10 +47,10 @@ namespace RalvaTo.tracker
             m_robot = robot;
             m_trackerMgr = trackerMgr;
 
-            // Integer division drops any partial cell: an 800 by 600 field gives 20 columns and 15
-            // rows, so 300 cells.
-            m_inputMapWidth = (int)robot.BattleFieldWidth / CellSize;
-            m_inputMap = new float[m_inputMapWidth * ((int)robot.BattleFieldHeight / CellSize)];
+            // A partial cell at the far edge counts as a whole one: an 800 by 600 field gives 20
+            // columns and 15 rows, so 300 cells.
+            m_inputMapWidth = (int)Math.Ceiling(robot.BattleFieldWidth / CellSize);
+            m_inputMap = new float[m_inputMapWidth * (int)Math.Ceiling(robot.BattleFieldHeight / CellSize)];
             m_outputMap = new float[m_inputMap.Length];
             m_desiredOutputMap = new float[m_outputMap.Length];
             m_lastRefreshTime = 0;

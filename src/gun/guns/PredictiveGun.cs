@@ -34,9 +34,9 @@ namespace RalvaTo.gun.guns
             for (int i = 0; i < nbTicks; i++)
             {
 
-                // Speed at step i grows from zero by the measured per-tick acceleration. It is
-                // clamped to ±8, the robot speed limit.
-                double nextVelocity = acceleration * i;
+                // Speed at step i grows from the last scanned speed by the measured per-tick
+                // acceleration. It is clamped to ±8, the robot speed limit.
+                double nextVelocity = cur.Velocity + acceleration * i;
 
                 // Check for max speeds
                 if (nextVelocity < -8)

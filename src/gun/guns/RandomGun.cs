@@ -7,14 +7,16 @@ namespace RalvaTo.gun.guns
 {
     internal class RandomGun : VirtualGun
     {
+        // One generator for all waves: generators made in the same clock tick share a seed.
+        static Random s_random = new Random();
+
         public RandomGun(RobotTracker tracker, PointF gunLocation, double bulletSpeed, double distanceToEnnemy) : base(tracker, gunLocation, bulletSpeed, distanceToEnnemy) { }
 
         public override double CalculateAimingAngle(long now)
         {
             // value in the range [-1; 1]
-            Random rand = new Random();
             // NextDouble lies in [0, 1), so val lies in [-1, 1).
-            double val = (rand.NextDouble() - 0.5) * 2;
+            double val = (s_random.NextDouble() - 0.5) * 2;
 
             // Maximum escape angle
             double angle = Math.Asin(8 / m_bulletSpeed);
