@@ -187,7 +187,7 @@ namespace RalvaTo.tracker
             {
                 // The output delta is the target minus the output, scaled by the slope at that
                 // output.
-                m_errors[LayersCount - 1, i] = (float)((m_desiredOutputMap[i] - m_outputMap[i]) * SigMoidDerivative(m_nodesOutput[LayersCount - 1, i]));
+                m_errors[LayersCount - 1, i] = (m_desiredOutputMap[i] - m_outputMap[i]) * SigMoidDerivative(m_nodesOutput[LayersCount - 1, i]);
             }
 
             for(int layer = LayersCount - 2; layer >= 0; layer--)
@@ -199,7 +199,7 @@ namespace RalvaTo.tracker
                     {
                         sum += m_errors[layer + 1, j] * m_weights[layer+1,j,i];
                     }
-                    m_errors[layer, i] = (float)(SigMoidDerivative(m_nodesOutput[layer, i]) * sum);
+                    m_errors[layer, i] = SigMoidDerivative(m_nodesOutput[layer, i]) * sum;
                 }
             }
         }
@@ -224,7 +224,7 @@ namespace RalvaTo.tracker
                     {
                         // LearningRate is 100, so each step moves a weight by 100 times delta
                         // times input.
-                        m_weights[layer,i,j] = (float)(m_weights[layer,i,j] + LearningRate * m_errors[layer,i] * m_nodesOutput[layer-1,j]);
+                        m_weights[layer,i,j] = m_weights[layer,i,j] + LearningRate * m_errors[layer,i] * m_nodesOutput[layer-1,j];
                     }
                 }
             }
@@ -234,7 +234,7 @@ namespace RalvaTo.tracker
         {
             // Bipolar sigmoid with range (-1, 1) and SigMoid(0) = 0. With Slope 0.01, an input of
             // 100 gives about 0.46.
-            return (float)(2.0d / (1 + (double)Math.Exp(-Slope * value)) - 1);
+            return (float)(2.0d / (1 + Math.Exp(-Slope * value)) - 1);
         }
 
         public float SigMoidDerivative(float value)

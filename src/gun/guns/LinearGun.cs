@@ -18,7 +18,6 @@ namespace RalvaTo.gun.guns
             double x = m_tracker.LastPosition.Velocity * (step + (now - m_tracker.LastPosition.Time));
 
             PointF point = m_tracker.LastPosition.Location;
-            point = new PointF(point.X, m_tracker.LastPosition.Location.Y);
             // Heading 0 is +Y, clockwise, so X uses sin and Y uses cos.
             point.X += (float)(x * Math.Sin(m_tracker.LastPosition.Heading));
             point.Y += (float)(x * Math.Cos(m_tracker.LastPosition.Heading));

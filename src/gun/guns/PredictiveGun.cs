@@ -20,12 +20,11 @@ namespace RalvaTo.gun.guns
             RobotInfo cur = m_tracker.Tracking[m_tracker.Tracking.Count - 1];
 
             PointF pointEnnemy = cur.Location;
-            pointEnnemy = new PointF(pointEnnemy.X, cur.Location.Y);
 
             // Calculate the number of ticks to hit the ennemy
             int nbTicks = (int)(m_distanceToEnnemy / m_bulletSpeed + (now - cur.Time));
 
-            double acceleration = ((cur.Velocity - prev.Velocity) / (cur.Time - prev.Time));
+            double acceleration = (cur.Velocity - prev.Velocity) / (cur.Time - prev.Time);
 
             // Heading is held constant for the whole prediction.
             double sinH = Math.Sin(cur.Heading);
