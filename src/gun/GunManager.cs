@@ -66,7 +66,7 @@ namespace RalvaTo.gun
                 return;
 
             // Fire ?
-            double maxAngleDistance = Math.Asin(8 / Utils.GetBulletSpeed(m_bulletPower));
+            double maxAngleDistance = Math.Asin(Rules.MAX_VELOCITY / Utils.GetBulletSpeed(m_bulletPower));
             // Fires only when the gun is within asin(8 / bullet speed) of the stored target angle,
             // either way round, and at least 8 ticks have passed since the last shot. The power
             // checked here is the one chosen on the previous tick.

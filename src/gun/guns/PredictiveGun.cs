@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using Robocode;
 using RalvaTo.tracker;
 using RalvaTo.utils;
 
@@ -38,10 +39,10 @@ namespace RalvaTo.gun.guns
                 double nextVelocity = cur.Velocity + acceleration * i;
 
                 // Check for max speeds
-                if (nextVelocity < -8)
-                    nextVelocity = -8;
-                else if (nextVelocity > 8)
-                    nextVelocity = 8;
+                if (nextVelocity < -Rules.MAX_VELOCITY)
+                    nextVelocity = -Rules.MAX_VELOCITY;
+                else if (nextVelocity > Rules.MAX_VELOCITY)
+                    nextVelocity = Rules.MAX_VELOCITY;
 
                 pointEnnemy.X += (float)(nextVelocity * sinH);
                 pointEnnemy.Y += (float)(nextVelocity * cosH);

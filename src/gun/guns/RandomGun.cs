@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using Robocode;
 using RalvaTo.tracker;
 using RalvaTo.utils;
 
@@ -19,7 +20,7 @@ namespace RalvaTo.gun.guns
             double val = (s_random.NextDouble() - 0.5) * 2;
 
             // Maximum escape angle
-            double angle = Math.Asin(8 / m_bulletSpeed);
+            double angle = Math.Asin(Rules.MAX_VELOCITY / m_bulletSpeed);
             Vector vecToTarget = new Vector(m_gunLocation, m_tracker.LastPosition.Location);
             return vecToTarget.Angle() + val * angle;
         }
