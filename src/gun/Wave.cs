@@ -45,7 +45,7 @@ namespace RalvaTo.gun
 
             Vector vecToTarget = new Vector(gunPosition, tracker.LastPosition.Location);
             // Distance at creation, used by every gun to estimate flight time.
-            double sqrtDistance = vecToTarget.Length();
+            double distance = vecToTarget.Length();
 
             // First gun is direct, it have the ennemy location at the instant of the aiming.
             // The second gun is random and unpredictable
@@ -53,10 +53,10 @@ namespace RalvaTo.gun
             // by random movements
             // The fourth is linear and assume a linear direction
             m_bullets = new List<WaveBullet>  {
-                new WaveBullet(GunId.Direct,    new DirectGun(m_tracker, m_gunPosition, m_bulletSpeed, sqrtDistance).CalculateAimingAngle(time)),
-                new WaveBullet(GunId.Random,    new RandomGun(m_tracker, m_gunPosition, m_bulletSpeed, sqrtDistance).CalculateAimingAngle(time)),
-                new WaveBullet(GunId.Predictive,new PredictiveGun(m_tracker, m_gunPosition, m_bulletSpeed, sqrtDistance).CalculateAimingAngle(time)),
-                new WaveBullet(GunId.LinearGun, new LinearGun(m_tracker, m_gunPosition, m_bulletSpeed, sqrtDistance).CalculateAimingAngle(time))
+                new WaveBullet(GunId.Direct,    new DirectGun(m_tracker, m_gunPosition, m_bulletSpeed, distance).CalculateAimingAngle(time)),
+                new WaveBullet(GunId.Random,    new RandomGun(m_tracker, m_gunPosition, m_bulletSpeed, distance).CalculateAimingAngle(time)),
+                new WaveBullet(GunId.Predictive,new PredictiveGun(m_tracker, m_gunPosition, m_bulletSpeed, distance).CalculateAimingAngle(time)),
+                new WaveBullet(GunId.LinearGun, new LinearGun(m_tracker, m_gunPosition, m_bulletSpeed, distance).CalculateAimingAngle(time))
             };
         }
 
